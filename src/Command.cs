@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Windows.Forms ;
 
@@ -28,6 +29,7 @@ namespace calreTo.Revit.Plugin.Export
             try
             {
                 const string crt = "\r\n";
+                CultureInfo fmt = CultureInfo.InvariantCulture;
                 Autodesk.Revit.Application app = commandData.Application;
                 Document doc = app.ActiveDocument;
                 ElementIterator iter = doc.Elements;
@@ -112,18 +114,18 @@ namespace calreTo.Revit.Plugin.Export
                                     {
                                         Arc curve = bouSeg.Curve as Arc;
                                         newFile = newFile + "3" + crt;
-                                        // Coordinates use the current culture's number format, so
-                                        // a culture with a comma decimal separator would make the
+                                        // Coordinates use the invariant culture's number format, so
+                                        // a culture with a comma decimal separator cannot make the
                                         // comma-separated fields ambiguous.
-                                        newFile = newFile + curve.Center.X.ToString() + "," + curve.Center.Y + "," + curve.Center.Z + crt;
-                                        newFile = newFile + ppP1.X.ToString() + "," + ppP1.Y + "," + ppP1.Z + crt;
-                                        newFile = newFile + ppP2.X.ToString() + "," + ppP2.Y + "," + ppP2.Z + crt;
+                                        newFile = newFile + curve.Center.X.ToString(fmt) + "," + curve.Center.Y.ToString(fmt) + "," + curve.Center.Z.ToString(fmt) + crt;
+                                        newFile = newFile + ppP1.X.ToString(fmt) + "," + ppP1.Y.ToString(fmt) + "," + ppP1.Z.ToString(fmt) + crt;
+                                        newFile = newFile + ppP2.X.ToString(fmt) + "," + ppP2.Y.ToString(fmt) + "," + ppP2.Z.ToString(fmt) + crt;
                                     }
                                     else
                                     {
                                         newFile = newFile + "2" + crt;
-                                        newFile = newFile + ppP1.X.ToString() + "," + ppP1.Y + "," + ppP1.Z + crt;
-                                        newFile = newFile + ppP2.X.ToString() + "," + ppP2.Y + "," + ppP2.Z + crt;
+                                        newFile = newFile + ppP1.X.ToString(fmt) + "," + ppP1.Y.ToString(fmt) + "," + ppP1.Z.ToString(fmt) + crt;
+                                        newFile = newFile + ppP2.X.ToString(fmt) + "," + ppP2.Y.ToString(fmt) + "," + ppP2.Z.ToString(fmt) + crt;
                                     }
                                 }
                             }
@@ -136,9 +138,11 @@ namespace calreTo.Revit.Plugin.Export
                 newFile = newFile2 + "[END]" + crt + newFile + "[END]" + crt;
                 if (newFile.Length > 0)
                 {
-                    StreamWriter toWriteFile = new StreamWriter(saveBrxFileName);
-                    toWriteFile.WriteLine(newFile);
-                    toWriteFile.Close();
+                    using (StreamWriter toWriteFile = new StreamWriter(saveBrxFileName))
+                    {
+                        toWriteFile.WriteLine(newFile);
+                        toWriteFile.Close();
+                    }
                     MessageBox.Show("BBES export complete.", "BBES Revit plug-in");
                 }
 

@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit;
 using Autodesk.Revit.Elements;
+using Autodesk.Revit.Geometry;
+using Autodesk.Revit.Rooms;
 using calreTo.Revit.Plugin.Export;
 using ExportExample;
 using Xunit;
@@ -44,15 +47,21 @@ public class CommandTests
         var doc = Program.Model();
         doc.Contents.Add(new Room { Number = "301", Name = "Store" });
         doc.Contents.Add(new Room { Number = "401", Name = "Area", Category = new Category { Name = "Areas" } });
+        doc.Contents.Add(new Room { Number = "501", Name = "Hall", Boundary = new BoundarySegmentArrayArray {
+            new BoundarySegmentArray { new BoundarySegment(new Curve(new XYZ(0.5, 0, 0), new XYZ(1.5, 2.25, 0))) } } });
         var file = NewFile();
-
-        Assert.Equal(IExternalCommand.Result.Succeeded, Run(doc, file, "Save", out _));
+        var thread = System.Threading.Thread.CurrentThread;
+        var culture = thread.CurrentCulture;
+        thread.CurrentCulture = new CultureInfo("de-DE"); // a comma decimal separator
+        try { Assert.Equal(IExternalCommand.Result.Succeeded, Run(doc, file, "Save", out _)); }
+        finally { thread.CurrentCulture = culture; }
 
         var expected = string.Join("\r\n", "[LEVELS]", "Ground", "Upper", "[END]", "[ROOMS]",
             "101", "Office", "Ground", "1", "4", "2", "0,0,0", "4,0,0", "2", "4,0,0", "4,3,0",
             "2", "4,3,0", "0,3,0", "2", "0,3,0", "0,0,0",
             "201", "Lounge", "Upper", "1", "2", "3", "2,0,3", "4,0,3", "0,0,3", "2", "0,0,3", "4,0,3",
-            "301", "Store", "NONE", "0", "[END]", "") + Environment.NewLine;
+            "301", "Store", "NONE", "0",
+            "501", "Hall", "NONE", "1", "1", "2", "0.5,0,0", "1.5,2.25,0", "[END]", "") + Environment.NewLine;
         Assert.Equal(expected, File.ReadAllText(file));
     }
 
