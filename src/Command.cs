@@ -35,14 +35,14 @@ namespace calreTo.Revit.Plugin.Export
                 ElementIterator iter = doc.Elements;
 
                 string saveBrxFileName;
-                using (SaveFileDialog permitXlsDialog = new SaveFileDialog())
+                using (SaveFileDialog saveBrxDialog = new SaveFileDialog())
                 {
-                    permitXlsDialog.Title = "Export data to BBES";
-                    permitXlsDialog.Filter = "BRX(BBES Room eXport file)(*.brx)|*.brx";
-                    permitXlsDialog.RestoreDirectory = true; // Restores current directory
-                    if (DialogResult.OK == permitXlsDialog.ShowDialog())
+                    saveBrxDialog.Title = "Export data to BBES";
+                    saveBrxDialog.Filter = "BRX(BBES Room eXport file)(*.brx)|*.brx";
+                    saveBrxDialog.RestoreDirectory = true; // Restores current directory
+                    if (DialogResult.OK == saveBrxDialog.ShowDialog())
                     {
-                        saveBrxFileName = permitXlsDialog.FileName;
+                        saveBrxFileName = saveBrxDialog.FileName;
                     }
                     else
                     {
