@@ -53,7 +53,7 @@ namespace calreTo.Revit.Plugin.Export
 
 
                 string newFile = "[ROOMS]" + crt;
-                string newFile2 = "[LEVELS]" + crt;
+                string levelsText = "[LEVELS]" + crt;
 
                 iter.Reset();
                 while (iter.MoveNext())
@@ -65,7 +65,7 @@ namespace calreTo.Revit.Plugin.Export
                     if (o is Level)
                     {
                         Level level = o as Level;
-                        newFile2 = newFile2 + level.Name + crt;
+                        levelsText = levelsText + level.Name + crt;
                     }
 
 
@@ -135,7 +135,7 @@ namespace calreTo.Revit.Plugin.Export
 
                 // Levels are written before rooms, each section closed by "[END]"; the reader of
                 // the file relies on this order.
-                newFile = newFile2 + "[END]" + crt + newFile + "[END]" + crt;
+                newFile = levelsText + "[END]" + crt + newFile + "[END]" + crt;
                 if (newFile.Length > 0)
                 {
                     using (StreamWriter toWriteFile = new StreamWriter(saveBrxFileName))
